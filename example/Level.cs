@@ -19,7 +19,7 @@ public class Level
     static readonly string[] forms = { "Wolf", "Witch", "Vampire" };
 
     public readonly MainMenu Menu;
-    public readonly GameObject Player, Enemy, WolfBlock, Checkpoint, Artifacts, GameScripts, Debris;
+    public readonly GameObject Player, Enemy, WolfBlock, Artifacts, GameScripts, Debris;
     public readonly GameObject[] Slots = new GameObject[6];
     public readonly Character Character;
     public readonly Movement Movement;
@@ -50,7 +50,7 @@ public class Level
         Make("Vines", level, 2, 2.65f, layer: VinesLayer, width: 0.5f, height: 2);
         WolfBlock = Make("WolfBlock", level, 5, 0.5f, "WolfBlock");
         WolfBlock.AddComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezeRotation;
-        Checkpoint = Make("2", level, -2, 1.05f, "Checkpoint");
+        Make("2", level, -2, 1.05f, "Checkpoint");
         Artifacts = Make("Artifacts", level, 10, 1, "Artifact");
         for (int i = 0; i < 10; i++) Make(i < 5 ? "Wolf" : "Witch", Artifacts, 8 + i, 1);
 

@@ -12,8 +12,7 @@ namespace UnityEngine
 
     public class Object
     {
-        string objectName;
-        public virtual string name { get => objectName; set => objectName = value; }
+        public string name;
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         // Only game objects are destroyed: at once, or after t seconds of frames.
         public static void Destroy(Object obj, float t) { if (obj is GameObject gameObject) Engine.Destroy(gameObject, t); }
@@ -24,7 +23,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         internal virtual Component Copy() => (Component)MemberwiseClone();
     }

@@ -146,7 +146,7 @@ public class JobTests
         Become("Witch");
         Run("C");
         var projectile = level.Debris.transform.Cast<Transform>().Single();
-        Assert.Equal(("Projectile", 1f), (projectile.name, projectile.localScale.x));
+        Assert.Equal(("Projectile", 1f), (projectile.gameObject.name, projectile.localScale.x));
         Assert.Equal((0, 4), (Count("Vines"), level.ClipsPlayed.Last()));
         Run("wait 0.5");
         Assert.Empty(level.Debris.transform);
@@ -200,13 +200,14 @@ public class JobTests
     }
 
     [Fact]
-    public void CastWaitsForItsCooldownAndNeedsVinesInReach()
+    public void CastWaitsForItsCooldownAndReachesOnlyAhead()
     {
         Become("Witch");
-        Run("move -1", "move 0", "C", "C");
+        level.Player.transform.position = new Vector3(4, 1.05f, 0);
+        Run("C", "move -1", "move 0", "C");
         Assert.Equal((1, 1), (Count("Vines"), level.ClipsPlayed.Count(id => id == 4)));
         Run("wait 1", "C");
-        Assert.Equal(2, level.ClipsPlayed.Count(id => id == 4));
+        Assert.Equal((0, 2), (Count("Vines"), level.ClipsPlayed.Count(id => id == 4)));
     }
 
     [Fact]
@@ -223,8 +224,9 @@ public class JobTests
     [Fact]
     public void BlockStaysFrozenWithoutMoveBlock()
     {
-        Run("hit WolfBlock");
+        Become("Wolf");
+        Run("hit WolfBlock", "E", "F", "hit WolfBlock");
         Assert.True(level.WolfBlock.GetComponent<Rigidbody2D>().constraints.HasFlag(RigidbodyConstraints2D.FreezePositionX));
-        Assert.Empty(level.ClipsPlayed);
+        Assert.Equal(5, level.ClipsPlayed.Last());
     }
 }
