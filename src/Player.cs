@@ -120,34 +120,34 @@ public class Player : MonoBehaviour
                 return count;
             }
             count += 1;
-        };
+        }
         return 0;
     }
     /// <summary>
     /// Next index with wrap-around, e.g. with 3 unlocked, 2 becomes 0.
     /// </summary>
-    int GetCurrentAdd(int cur){
-        int newAdd = cur;
-        if(newAdd < unlockedArtifact.Count - 1){
-            newAdd += 1;
+    int GetNextSelection(int cur){
+        int next = cur;
+        if(next < unlockedArtifact.Count - 1){
+            next += 1;
         }
         else{
-            newAdd = 0;
+            next = 0;
         }
-        return newAdd;
+        return next;
     }
     /// <summary>
     /// Previous index with wrap-around, e.g. with 3 unlocked, 0 becomes 2.
     /// </summary>
-    int GetCurrentMin(int cur){
-        int newMin = cur;
-        if(newMin > 0){
-            newMin -= 1;
+    int GetPreviousSelection(int cur){
+        int previous = cur;
+        if(previous > 0){
+            previous -= 1;
         }
         else{
-            newMin = unlockedArtifact.Count - 1;
+            previous = unlockedArtifact.Count - 1;
         }
-        return newMin;
+        return previous;
     }
     public string Shapeshift(SpriteRenderer spRenderer, Sprite[] sprites){
         spRenderer.sprite = GetSpriteWithID(sprites, currentSelected);
@@ -159,19 +159,19 @@ public class Player : MonoBehaviour
     }
     public void UpdateArtifactCountUI(GameObject[] slots){
         // Slots 3, 4 and 5 must carry TextMeshProUGUI; the first counter shows Witch progress.
-        TextMeshProUGUI TempColt = slots[3].GetComponent<TextMeshProUGUI>();
-        TextMeshProUGUI WolfColt = slots[4].GetComponent<TextMeshProUGUI>();
-        TextMeshProUGUI ArtifactColt = slots[5].GetComponent<TextMeshProUGUI>();
-        int TempMax = artifactInf.ArtifactPieces["Witch"]["Pieces"];
+        TextMeshProUGUI WitchCounter = slots[3].GetComponent<TextMeshProUGUI>();
+        TextMeshProUGUI WolfCounter = slots[4].GetComponent<TextMeshProUGUI>();
+        TextMeshProUGUI ArtifactCounter = slots[5].GetComponent<TextMeshProUGUI>();
+        int WitchMax = artifactInf.ArtifactPieces["Witch"]["Pieces"];
         int WolfMax = artifactInf.ArtifactPieces["Wolf"]["Pieces"];
-        int TempCurr = artifactPieces["Witch"];
+        int WitchCurr = artifactPieces["Witch"];
         int WolfCurr = artifactPieces["Wolf"];
         // Display is clamped, e.g. 7 Witch pieces with 5 needed shows "5/5".
-        if(TempCurr > TempMax) { TempCurr = TempMax; }
+        if(WitchCurr > WitchMax) { WitchCurr = WitchMax; }
         if(WolfCurr > WolfMax) { WolfCurr = WolfMax; }
-        TempColt.text = string.Format("{0}/{1}", TempCurr, TempMax);
-        WolfColt.text = string.Format("{0}/{1}", WolfCurr, WolfMax);
-        ArtifactColt.text = string.Format("{0}/{1}", artifactCollectionCount, maxCollectableArtifacts);
+        WitchCounter.text = string.Format("{0}/{1}", WitchCurr, WitchMax);
+        WolfCounter.text = string.Format("{0}/{1}", WolfCurr, WolfMax);
+        ArtifactCounter.text = string.Format("{0}/{1}", artifactCollectionCount, maxCollectableArtifacts);
         
         // Reaching the total of all pieces loads the starting scene from this UI refresh.
         if(artifactCollectionCount == maxCollectableArtifacts){
@@ -193,14 +193,14 @@ public class Player : MonoBehaviour
         }
         else if(unlockedArtifact.Count > 1){
             // With two forms previous and next point at the same other form.
-            if (unlockedArtifact[GetCurrentMin(currentSelected)] != null){
-                firstImg.texture = GetTextureWithID(icons, GetCurrentMin(currentSelected));
+            if (unlockedArtifact[GetPreviousSelection(currentSelected)] != null){
+                firstImg.texture = GetTextureWithID(icons, GetPreviousSelection(currentSelected));
                 firstImg.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
             }
             currImg.texture = GetTextureWithID(icons, currentSelected);
-            if (unlockedArtifact[GetCurrentAdd(currentSelected)] != null){
+            if (unlockedArtifact[GetNextSelection(currentSelected)] != null){
                 lastImg.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-                lastImg.texture =  GetTextureWithID(icons, GetCurrentAdd(currentSelected));
+                lastImg.texture =  GetTextureWithID(icons, GetNextSelection(currentSelected));
             }
         }
     }
