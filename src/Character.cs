@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem.HID;
 
 public class Character : MonoBehaviour
 {
@@ -49,7 +48,6 @@ public class Character : MonoBehaviour
                 UpdateUI();
             }
         }
-        return;
     }
     void OnCollisionEnter2D(Collision2D collision){
         if(collision.gameObject.CompareTag("Enemy")){
@@ -76,7 +74,7 @@ public class Character : MonoBehaviour
     /// <summary>
     /// Only direct children of the given parent are scanned, not deeper descendants.
     /// </summary>
-    public void ResetAllEnemyTags(GameObject parent){
+    public void ResetAllEnemies(GameObject parent){
         foreach(Transform child in parent.transform){
             if(child.gameObject.CompareTag("Enemy")){
                 child.gameObject.GetComponent<Enemy>().ResetToSpawn();
@@ -87,11 +85,11 @@ public class Character : MonoBehaviour
     void ResetToLastCheckpoint(){
         transform.position = player.GetCheckpointPosition();
         // Enemies are expected to be siblings of the character under the same parent.
-        ResetAllEnemyTags(transform.parent.gameObject);
+        ResetAllEnemies(transform.parent.gameObject);
     }
 
     public string GetMovementStr(){ return movementTypes[player.GetMovementID()]; }
-    public Animator GetChildWithAnimator(GameObject parent){
+    public Animator GetChildAnimator(GameObject parent){
         foreach(Transform child in parent.transform){
             Animator animator = child.GetComponent<Animator>();
             if (animator != null)
@@ -105,10 +103,10 @@ public class Character : MonoBehaviour
         var projectile = Instantiate(vfxProjectile);
         projectile.transform.position = spawnPos;
         projectile.transform.localScale = new Vector3(scaleDir, 1, 1);
-        projectile.gameObject.name = "Projectile";
+        projectile.name = "Projectile";
         projectile.transform.parent = debris;
  
-        Animator animator = GetChildWithAnimator(projectile);
+        Animator animator = GetChildAnimator(projectile);
 
         if (animator != null)
         {
@@ -184,7 +182,7 @@ public class Character : MonoBehaviour
 
                 // The ray starts 1 unit ahead at chest height and reaches 1.55 units, hitting only
                 // the vines layer.
-                RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + new Vector3(spawnPosOffsetX, 1.6f, 0)), dir, 1.55f, whatIsVines);
+                RaycastHit2D hit = Physics2D.Raycast(transform.position + new Vector3(spawnPosOffsetX, 1.6f, 0), dir, 1.55f, whatIsVines);
                 if (hit.collider != null)
                 {
                     Destroy(hit.collider.gameObject);

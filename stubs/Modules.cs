@@ -37,9 +37,3 @@ namespace UnityEngine.InputSystem
         }
     }
 }
-
-namespace UnityEngine.InputSystem.HID
-{
-    // Character names this namespace in a using; nothing in it is called.
-    class Unused { }
-}

@@ -40,7 +40,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
         // A new object is in the scene at once, at the root.
         public GameObject(string name)
