@@ -53,7 +53,6 @@ public class Movement : MonoBehaviour, InputSystem_Actions.IPlayerActions
         input = context.ReadValue<Vector2>();
     }
     void Walk(){
-        float moveX = input.x;
         // player walk animation
         if(input.x != 0){
             animator.SetBool("Walk", true);
@@ -65,17 +64,17 @@ public class Movement : MonoBehaviour, InputSystem_Actions.IPlayerActions
         // affect the velocity of the player
         if(rigidbody2d != null){
             // Vertical velocity is kept so walking never cancels a jump or a fall.
-            Vector2 move = new Vector2(moveX * Speed, rigidbody2d.linearVelocity.y);
+            Vector2 move = new Vector2(input.x * Speed, rigidbody2d.linearVelocity.y);
 
             rigidbody2d.linearVelocity = move;
         }
 
         // flip sprite left depending on direction
-        if (moveX < 0) {
+        if (input.x < 0) {
             transform.localScale = new Vector3(-1, 1, 1);
         }
         // flip sprite right depending on direction
-        else if (moveX > 0) {
+        else if (input.x > 0) {
             transform.localScale = new Vector3(1, 1, 1);
         }
     }
