@@ -78,13 +78,9 @@ public class Level
         Character.slots = Slots;
         Set(Character, "vfxProjectile", projectile);
         Set(Character, "debris", Debris.transform);
-        Set(Character, "cooldownTime", 1f);
         Set(Character, "artifactsParent", Artifacts.transform);
         Set(Character, "gameScripts", GameScripts);
         Set(Movement, "whatIsGround", (LayerMask)(1 << GroundLayer));
-        Set(Movement, "Speed", 5f);
-        Set(Movement, "JumpForce", 300f);
-        Set(Movement, "playerHeight", 2.1f);
     }
 
     static GameObject Make(string name, GameObject parent, float x, float y, string tag = "Untagged", int layer = 0, float width = 1, float height = 1)
